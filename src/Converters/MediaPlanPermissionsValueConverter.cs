@@ -1,0 +1,42 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using MediaIntegration.BL.Models.Enums;
+
+namespace MediaIntegration.Converters
+{
+    /// <summary>
+    /// Конвертер для для параметров прав редактирования медиа плана
+    /// </summary>
+    public class MediaPlanPermissionsValueConverter : IValueConverter
+    {
+        private MediaPlanPermission _target;
+
+        public object Convert(object value, Type target_type, object parameter, CultureInfo culture)
+        {
+            if (parameter is null || value is null) return DependencyProperty.UnsetValue;
+
+            var test = (MediaPlanPermission)parameter;
+            _target = (MediaPlanPermission)value;
+            return (test & _target) != 0;
+        }
+
+        public object ConvertBack(object value, Type target_type, object parameter, CultureInfo culture)
+        {
+            if (parameter is null || value is null) return DependencyProperty.UnsetValue;
+
+            var test = (MediaPlanPermission)parameter;
+            if ((bool)value)
+            {
+                _target |= test;
+            }
+            else
+            {
+                _target &= ~test; // Bitwise removal of flags - confusing... but it works.
+            }
+
+            return _target;
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Windows;
+using CommonUtils;
+using CommonUtils.CommonDialogs.Themes;
+using WpfUtils.Dialogs;
+using WpfUtils.Notifiers;
+using WpfUtils.Windows.BaseViewModels.Dialogs;
+using Digispot;
+using MediaIntegration.BL;
+using MediaIntegration.ViewModels.ApiUsers;
+using MediaIntegration.ViewModels.Dialogs;
+using MediaIntegration.ViewModels.Logs;
+using MediaIntegration;
+using MediaIntegration.Utils;
+
+namespace MediaIntegration.ViewModels.Dialogs
+{
+    public sealed class MainSettingsEditorDialogViewModel : BaseEditorDialogViewModel
+    {
+        private Window _currentWindow;
+
+        public ApiUsersViewModel ApiUsersViewModel { get; }
+        public ApiLogsViewModel ApiLogsViewModel { get; }
+
+        public override string WindowTitle { get; set; } = MediaIntegration.Properties.Resources.ComponentTitle;
+
+        public MainSettingsEditorDialogViewModel(IValueContainer main_plugin_settings_container)
+        {
+            var mr = new ModelRepository(Digispot.DigispotEnvironment.MdbEngineImpl.GetDbConnectionString(Digispot.Sys.DB_STR_TYPE.SYS));
+
+            ApiUsersViewModel = new ApiUsersViewModel(mr);
+            ApiLogsViewModel = new ApiLogsViewModel(main_plugin_settings_container);
+        }
+
+        public override Window CurrentWindow
+        {
+            get { return _currentWindow; }
+            set
+            {
+                _currentWindow = value;
+                ApiUsersViewModel.CurrentWindow = _currentWindow;
+            }
+        }
+
+        protected override void ModelToViewModel()
+        {
+        }
+
+        protected override bool CheckViewModel()
+        {
+            return true;
+        }
+
+        protected override bool ViewModelToModel()
+        {
+            return ApiUsersViewModel.SaveChanges();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using WpfUtils.Windows.BaseViews;
+
+namespace MediaIntegration.Views.Dialogs
+{
+	public partial class MainSettingsEditorDialogView : BaseView
+	{
+		public MainSettingsEditorDialogView() : base(null)
+		{
+			InitializeComponent();
+
+			CanFireOkCommandOnEnterKey = false;
+		}
+	}
+}
