@@ -22,7 +22,7 @@ namespace MediaIntegration.Utils
         /// <summary>
         /// Validation result
         /// </summary>
-        private ValidationResult ValidationResult => _validator.Validate(this);
+        private ValidationResult ValidationResult => _validator.Validate(new ValidationContext<object>(this));
 
         /// <summary>
         /// Показать ошибки для навзвания свойства

@@ -4,7 +4,7 @@ namespace MediaIntegration.Utils;
 
 public static class Logger
 {
-    public static void DoDbgLog(string message, EVT_LOG_TYPE log_type)
+    public static void DoDbgLog(string message, EVT_LOG_TYPE log_type = EVT_LOG_TYPE.Error)
     {
         Solrovan.D23Environment.DebugLogImpl.DoDbgLog("MAIN", "MediaIntegration", message, log_type);
     }

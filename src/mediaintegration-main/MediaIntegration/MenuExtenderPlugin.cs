@@ -6,7 +6,6 @@ using Solrovan.Helpers;
 using Solrovan.Plugins;
 using MediaIntegration.ViewModels;
 using MediaIntegration.ViewModels.Dialogs;
-using NetHelpers.Localized;
 
 namespace MediaIntegration
 {

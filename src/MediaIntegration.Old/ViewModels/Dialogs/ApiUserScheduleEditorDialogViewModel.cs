@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using WpfUtils.Dialogs;
 using WpfUtils.Notifiers;
 using WpfUtils.Windows.BaseViewModels.Dialogs;
 using MediaIntegration.BL.Models;

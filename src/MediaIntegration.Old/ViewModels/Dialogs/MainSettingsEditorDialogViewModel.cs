@@ -1,10 +1,8 @@
 using System.Windows;
 using CommonUtils;
-using CommonUtils.CommonDialogs.Themes;
-using WpfUtils.Dialogs;
 using WpfUtils.Notifiers;
 using WpfUtils.Windows.BaseViewModels.Dialogs;
-using Digispot;
+using Solrovan;
 using MediaIntegration.BL;
 using MediaIntegration.ViewModels.ApiUsers;
 using MediaIntegration.ViewModels.Dialogs;
@@ -25,7 +23,7 @@ namespace MediaIntegration.ViewModels.Dialogs
 
         public MainSettingsEditorDialogViewModel(IValueContainer main_plugin_settings_container)
         {
-            var mr = new ModelRepository(Digispot.DigispotEnvironment.MdbEngineImpl.GetDbConnectionString(Digispot.Sys.DB_STR_TYPE.SYS));
+            var mr = new ModelRepository(Solrovan.SolrovanEnvironment.MdbEngineImpl.GetDbConnectionString(Solrovan.Sys.DB_STR_TYPE.SYS));
 
             ApiUsersViewModel = new ApiUsersViewModel(mr);
             ApiLogsViewModel = new ApiLogsViewModel(main_plugin_settings_container);

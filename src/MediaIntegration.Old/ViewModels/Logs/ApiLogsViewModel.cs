@@ -11,10 +11,8 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using CommonUtils;
 using CommonUtils.Collections;
-using CommonUtils.CommonGui;
 using CommonUtils.Log.Helpers;
-using Digispot;
-using Digispot.Rol.Models;
+using Solrovan;
 using Newtonsoft.Json;
 using WpfUtils.Notifiers;
 using MediaIntegration;
@@ -42,7 +40,7 @@ namespace MediaIntegration.ViewModels.Logs
         private readonly Dispatcher _dispatcher;
         private List<MemoryLoggerRepoItem> _items = new List<MemoryLoggerRepoItem>();
         private string _apiServiceUrl;
-        private DigispotApiServiceAvailability _digispotIsOnValue;
+        private SolrovanApiServiceAvailability _digispotIsOnValue;
 
         private IValueContainer _settingsNode;
 
@@ -60,7 +58,7 @@ namespace MediaIntegration.ViewModels.Logs
             }
         }
 
-        public DigispotApiServiceAvailability DigispotIsOnValue
+        public SolrovanApiServiceAvailability DigispotIsOnValue
         {
             get => _digispotIsOnValue;
             set
@@ -171,7 +169,7 @@ namespace MediaIntegration.ViewModels.Logs
                         {
                             body = await response.Content.ReadAsStringAsync();
                             var is_on = JsonConvert.DeserializeObject<bool>(body);
-                            await _dispatcher.InvokeAsync(() => DigispotIsOnValue = is_on ? DigispotApiServiceAvailability.Available : DigispotApiServiceAvailability.Unavailable);
+                            await _dispatcher.InvokeAsync(() => DigispotIsOnValue = is_on ? SolrovanApiServiceAvailability.On : SolrovanApiServiceAvailability.Off);
                         }
                     }
                 }

@@ -15,9 +15,8 @@ using System.Windows;
 using System.Windows.Input;
 using WpfUtils.Notifiers;
 using CommonUtils.Collections;
-using CommonUtils.Helpers;
 using CommonUtils.Log.Helpers;
-using Solrovan.Core.Utils;
+using Solrovan.Helpers;
 
 namespace MediaIntegration.ViewModels.ApiUsers
 {
@@ -50,7 +49,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
         public List<User> Users { get; }
         public List<ApiUserType> Types { get; }
         public List<AllowedBlocks> AllowedBlocksTypes { get; }
-        public bool IsAdded => ModelState == ModelStateEnum.Added;
+        public bool IsAdded => ModelState == ModelStateEnum.New;
         public bool CovenanteeNotNull => Covenantee != null;
         public bool IsMediaBox => Type == ApiUserType.MediaBox;
         public PhCategory CommercialsCategory => ApiUserCategoryByType(MediaType.Commercial)?.Category;
@@ -79,7 +78,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 {
                     Covenantee.Name = "ExtApiUser__" + value;
                 }
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(Name));
             }
         }
@@ -116,7 +115,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
 
                 _networkId = value;
                 OnErrorsChanged(nameof(NetworkId));
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(NetworkId));
             }
         }
@@ -156,7 +155,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 if (Equals(value, _basePlayer))
                     return;
                 _basePlayer = value;
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(BasePlayer));
             }
         }
@@ -171,7 +170,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                     return;
                 _details = value;
                 OnErrorsChanged(nameof(Details));
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(Details));
             }
         }
@@ -187,7 +186,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
 
                 _type = value;
                 OnErrorsChanged(nameof(Type));
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(Type));
                 OnPropertyChanged(nameof(IsMediaBox));
 
@@ -210,7 +209,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 if (value == _apiKey)
                     return;
                 _apiKey = value;
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(ApiKey));
             }
         }
@@ -226,7 +225,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                     return;
                 _canReadAnyPh = value;
                 OnErrorsChanged(nameof(CanReadAnyPh));
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(CanReadAnyPh));
             }
         }
@@ -249,7 +248,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                     _config.PropertyChanged += ConfigPropertyChanged;
                 }
                 OnErrorsChanged(nameof(Config));
-                SetModelState(ModelStateEnum.Modifed, false);
+                SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(Config));
             }
         }
@@ -341,7 +340,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 trg.SetDeletedOrDetachedState();
             }
 
-            ApiUserPlayBlocks.AddRange(new_ids.Except(initial_ids).Select(x => new ApiUserPlayBlock() { ModelState = ModelStateEnum.Added, ApiUserId = Id, PlayBlockId = x }));
+            ApiUserPlayBlocks.AddRange(new_ids.Except(initial_ids).Select(x => new ApiUserPlayBlock() { ModelState = ModelStateEnum.New, ApiUserId = Id, PlayBlockId = x }));
         }
 
         private bool CanSelectAllowedBlocksClick()
@@ -352,7 +351,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
         private void ConfigPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             OnErrorsChanged(nameof(Config));
-            SetModelState(ModelStateEnum.Modifed, false);
+            SetModelState(ModelStateEnum.Modified, false);
             OnPropertyChanged(nameof(Config));
         }
 
@@ -375,7 +374,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
             var api_user_schedule = new ApiUserSchedule()
             {
                 ApiUserId = Id,
-                ModelState = ModelStateEnum.Added,
+                ModelState = ModelStateEnum.New,
                 Schedule = dialog.SelectedSchedule,
                 TariffScale = dialog.SelectedTariffScale
             };
@@ -400,7 +399,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 return;
 
             SelectedApiUserSchedule.TariffScale = dialog.SelectedTariffScale;
-            SelectedApiUserSchedule.SetModelState(ModelStateEnum.Modifed, false);
+            SelectedApiUserSchedule.SetModelState(ModelStateEnum.Modified, false);
         }
 
         private void DeleteScheduleClick()
@@ -412,7 +411,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
             SelectedApiUserSchedule = ApiUserSchedules.FirstOrDefault(x => x.NotDeletedNotDetached());
         }
 
-        private IEnumerable<Schedule> ItemBindSchedules => ApiUserSchedules.Where(model => model.ModelState != ModelStateEnum.Deleted && model.ModelState != ModelStateEnum.DetachedFromDB).Select(st => st.Schedule);
+        private IEnumerable<Schedule> ItemBindSchedules => ApiUserSchedules.Where(model => model.ModelState != ModelStateEnum.Deleted && model.ModelState != ModelStateEnum.Detached).Select(st => st.Schedule);
         private IEnumerable<Schedule> ItemNoBindSchedules
         {
             get
@@ -450,22 +449,22 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 {
                     find_ph = new ApiUserCategory
                     {
-                        ModelState = ModelStateEnum.Added,
+                        ModelState = ModelStateEnum.New,
                         ApiUserId = Id
                     };
                     ApiUserCategories.Add(find_ph);
                 }
                 find_ph.Category = model;
-                find_ph.SetModelState(ModelStateEnum.Modifed, false);
+                find_ph.SetModelState(ModelStateEnum.Modified, false);
 
                 if (type == MediaType.Commercial)
                 {
-                    SetModelState(ModelStateEnum.Modifed, false);
+                    SetModelState(ModelStateEnum.Modified, false);
                 }
             }
             catch (Exception ex)
             {
-                Logger.DoDbgLog(Resources.MessageErrorLoadCategoryData + ": " + ExceptionExpander.Expand(ex), Sys.EVT_LOG_TYPE.EVT_LOG_ERR);
+                Logger.DoDbgLog(Resources.MessageErrorLoadCategoryData + ": " + ExceptionExpander.Expand(ex), Solrovan.Sys.EVT_LOG_TYPE.Error);
                 MessageBox.Show(Resources.MessageErrorLoadCategoryData, Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

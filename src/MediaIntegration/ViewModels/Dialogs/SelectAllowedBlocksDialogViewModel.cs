@@ -167,7 +167,7 @@ namespace MediaIntegration.ViewModels.Dialogs
         {
             try
             {
-                var repo = new GridViewModelRepository(Digispot.DigispotEnvironment.MdbEngineImpl.GetDbConnectionString(Digispot.Sys.DB_STR_TYPE.SYS));
+                var repo = new GridViewModelRepository(Solrovan.SolrovanEnvironment.MdbEngineImpl.GetDbConnectionString(Solrovan.Sys.DB_STR_TYPE.SYS));
                 _grids = await repo.BuildGridsAsync(_networkId, _blockIds);
                 await _dispatcher.InvokeAsync(ModelToViewModel);
             }

@@ -26,7 +26,7 @@ namespace MediaIntegration.BL.Models
 
         _userId = value;
         OnErrorsChanged();
-        SetModelState(ModelStateEnum.Modified, notify: false);
+        SetModelState(ModelStateEnum.Modified, false);
         OnPropertyChanged();
       }
     }
@@ -45,7 +45,7 @@ namespace MediaIntegration.BL.Models
 
         _name = value;
         OnErrorsChanged();
-        SetModelState(ModelStateEnum.Modified, notify: false);
+        SetModelState(ModelStateEnum.Modified, false);
         OnPropertyChanged();
       }
     }

@@ -77,7 +77,7 @@ namespace MediaIntegration.BL.Models
         apiKey = api_user.ApiKey,
         networkId = api_user.NetworkId,
         covenanteeId = api_user.Covenantee?.Id,
-        phCategoryId = api_user.ApiUserCategories.Select(x => x.Category).Where(x => x.Type == Solrovan.MediaType.Audio).Select(x => x.Id).FirstOrDefault(),
+        phCategoryId = api_user.ApiUserCategories.Select(x => x.Category).Where(x => x.Type == Solrovan.MediaType.Commercial).Select(x => x.Id).FirstOrDefault(),
         configJson = ApiUserConfigHelper.Serialize(api_user.Config)
       };
     }
@@ -106,7 +106,7 @@ namespace MediaIntegration.BL.Models
         {
           var category = api_user_attrib_vals.Map();
           api_user.ApiUserCategories.Add(category);
-          category.SetModelState(ModelStateEnum.Synced, notify: false);
+          category.SetModelState(ModelStateEnum.Unchanged, notify: false);
         }
       }
       else if (api_user_data.ATTRIB_VALS != null)
@@ -123,21 +123,21 @@ namespace MediaIntegration.BL.Models
       {
         var schedule = api_user_schedule.Map();
         api_user.ApiUserSchedules.Add(schedule);
-        schedule.SetModelState(ModelStateEnum.Synced, notify: false);
+        schedule.SetModelState(ModelStateEnum.Unchanged, notify: false);
       }
 
       foreach (var api_user_play_block in api_user_data.ApiUsers_PlayBlocks)
       {
         var play_block = api_user_play_block.Map();
         api_user.ApiUserPlayBlocks.Add(play_block);
-        play_block.SetModelState(ModelStateEnum.Synced, notify: false);
+        play_block.SetModelState(ModelStateEnum.Unchanged, notify: false);
       }
 
       foreach (var extternalPlayer in api_user_data.dmdb_Players.Where(x => x.isInternetStreamMode))
       {
         var player = extternalPlayer.Map();
         api_user.Players.Add(player);
-        player.SetModelState(ModelStateEnum.Synced, notify: false);
+        player.SetModelState(ModelStateEnum.Unchanged, notify: false);
       }
 
       return api_user;
@@ -356,7 +356,7 @@ namespace MediaIntegration.BL.Models
       view_model.Covenantee = model.Covenantee;
       view_model.ApiKey = model.ApiKey;
 
-      view_model.Covenantee?.SetModelState(ModelStateEnum.Synced, notify: false);
+      view_model.Covenantee?.SetModelState(ModelStateEnum.Unchanged, false);
 
       if (model.ApiUserSchedules != null)
       {
@@ -387,7 +387,7 @@ namespace MediaIntegration.BL.Models
 
       view_model.Config = (model.Config ?? new ApiUserConfig()).Map();
 
-      view_model.SetModelState(model.Config == null ? ModelStateEnum.Modified : ModelStateEnum.Synced, notify: false);
+      view_model.SetModelState(model.Config == null ? ModelStateEnum.Modified : ModelStateEnum.Unchanged, false);
     }
   }
 }

@@ -5,7 +5,6 @@ using MediaIntegration.ViewModels.Dialogs;
 using MediaIntegration.Views.Dialogs;
 using WpfUtils.Windows.BaseViewModels;
 using WpfUtils.Windows.BaseViews.Dialogs;
-using WpfUtils.Windows.Utils;
 
 namespace MediaIntegration.ViewModels
 {

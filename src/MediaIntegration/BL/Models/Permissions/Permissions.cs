@@ -24,7 +24,7 @@ namespace MediaIntegration.BL.Models.Permissions
         [MediaPlanStatus.Agreed] = AllMediaPlanPermissions,
         [MediaPlanStatus.Reserved] = AllMediaPlanPermissions,
         [MediaPlanStatus.Approved] = AllMediaPlanPermissions,
-        [MediaPlanStatus.On_Air] = AllMediaPlanPermissions,
+        [MediaPlanStatus.OnAir] = AllMediaPlanPermissions,
         [MediaPlanStatus.Blocked] = AllMediaPlanPermissions,
         [MediaPlanStatus.Closed] = AllMediaPlanPermissions,
       }

@@ -1,8 +1,5 @@
 using CommonUtils;
-using CommonUtils.Enums.GridEnums;
-using CommonUtils.Services;
 using Solrovan;
-using Solrovan.Globalization;
 using Solrovan.Helpers;
 using D3API.ClientObjects.Playbacks;
 using MediaIntegration.Properties;

@@ -1,7 +1,5 @@
 using CommonUtils;
-using CommonUtils.Services;
 using Solrovan;
-using Solrovan.Globalization;
 using Solrovan.Helpers;
 using MediaIntegration.Properties;
 

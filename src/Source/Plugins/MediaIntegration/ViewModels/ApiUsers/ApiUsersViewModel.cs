@@ -228,7 +228,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 Covenantee = new Covenantee
                 {
                     UserId = _users.Select(u=>u.Id).FirstOrDefault(),
-                    ModelState = ModelStateEnum.Created
+                    ModelState = ModelStateEnum.New
                 },
                 Name = Resources.DefaultApiUserName,
                 ApiKey = ApiKeyGenerator.Generate(),
@@ -237,7 +237,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
             };
             item.ResetAllowedBlocksByApiUserType();
             item.ResetHistoryDaysLimitByApiUserType();
-            item.SetModelState(ModelStateEnum.Created, false);
+            item.SetModelState(ModelStateEnum.New, false);
 
             Items.Add(item);
             SelectedItem = item;

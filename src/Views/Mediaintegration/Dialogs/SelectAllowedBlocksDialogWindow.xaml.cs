@@ -1,0 +1,12 @@
+using WpfUtils.Windows.BaseViews;
+
+namespace MediaIntegration.Views.Dialogs
+{
+	public partial class SelectAllowedBlocksDialogWindow : BaseView
+	{
+		public SelectAllowedBlocksDialogWindow() : base(null)
+		{
+			InitializeComponent();
+		}
+	}
+}
