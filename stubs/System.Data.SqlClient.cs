@@ -11,7 +11,11 @@ namespace System.Data.SqlClient
         {
         }
 
-        public override SqliteCommand CreateCommand() => new TSqlCommand { Connection = this };
+        public override SqliteCommand CreateCommand()
+        {
+            using var command = base.CreateCommand();
+            return new TSqlCommand { Connection = this, Transaction = command.Transaction, CommandTimeout = command.CommandTimeout };
+        }
 
         private sealed class TSqlCommand : SqliteCommand
         {

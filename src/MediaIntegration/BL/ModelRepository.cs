@@ -211,6 +211,7 @@ public class ModelRepository
         switch (api_user.ModelState)
         {
             case ModelStateEnum.None:
+            case ModelStateEnum.Detached:
                 break;
 
             case ModelStateEnum.Deleted:
