@@ -94,8 +94,6 @@ namespace Solrovan.Actions
 
         string Title { get; }
 
-        string Description { get; }
-
         void Execute(object target, object arguments);
     }
 
@@ -119,14 +117,11 @@ namespace D3API.Common.Action
             _handler = handler;
             Name = name;
             Title = title;
-            Description = description;
         }
 
         public string Name { get; }
 
         public string Title { get; }
-
-        public string Description { get; }
 
         public void Execute(object target, object arguments) => _handler(this, target, arguments);
     }

@@ -40,29 +40,15 @@ namespace WpfUtils.Notifiers
         public void Execute(object parameter) => _execute(parameter);
     }
 
-    public class RelayCommandAsync : ICommand
+    public class RelayCommandAsync : RelayCommand
     {
-        private readonly Func<Task> _execute;
-        private readonly Func<bool> _canExecute;
-
         public RelayCommandAsync(Func<Task> execute, Func<bool> can_execute)
+            : base(async () =>
+            {
+                await execute();
+                CommandManager.InvalidateRequerySuggested();
+            }, can_execute)
         {
-            _execute = execute;
-            _canExecute = can_execute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add => CommandManager.RequerySuggested += value;
-            remove => CommandManager.RequerySuggested -= value;
-        }
-
-        public bool CanExecute(object parameter) => _canExecute();
-
-        public async void Execute(object parameter)
-        {
-            await _execute();
-            CommandManager.InvalidateRequerySuggested();
         }
     }
 }
