@@ -77,6 +77,7 @@ namespace MediaIntegration.Tests
             using var db = new TestDatabase(TestDatabase.API_USERS);
             var repository = new ModelRepository(db.ConnectionString);
             var user = (await repository.LoadDataAsync()).Item3.Single();
+            user.Covenantee.SetModelState(ModelStateEnum.Unchanged, false); // as the view model of a loaded user holds it
 
             user.Name = "Radio 2";
             user.Details = "Moved";
