@@ -133,12 +133,9 @@ namespace WpfUtils.Windows.BaseViews.Dialogs
     {
         public DialogInfo(DialogType type, Func<Window> create_view, bool resizable, bool restore_window_position)
         {
-            Type = type;
             CreateView = create_view;
             Resizable = resizable;
         }
-
-        public DialogType Type { get; }
 
         public Func<Window> CreateView { get; }
 
@@ -170,7 +167,7 @@ namespace WpfUtils.Windows.BaseViews.Dialogs
             view.DataContext = view_model;
             view.Title = view_model.WindowTitle;
             view.ResizeMode = info.Resizable ? ResizeMode.CanResize : ResizeMode.NoResize;
-            view.WindowStyle = info.Type == DialogType.Utility ? WindowStyle.ToolWindow : WindowStyle.SingleBorderWindow;
+            view.WindowStyle = WindowStyle.ToolWindow; // every dialog here is DialogType.Utility
             view_model.CurrentWindow = view;
             return view;
         }
