@@ -84,7 +84,8 @@ namespace CommonUtils.ModelProviders
 namespace CommonUtils.Collections
 {
     /// <summary>
-    /// An observable collection that also raises CollectionChanged when a property of one of its items changes.
+    /// An observable collection that also raises CollectionChanged (as Reset, so a bound list keeps its selection)
+    /// when a property of one of its items changes.
     /// </summary>
     public class TrulyObservableCollection<T> : ObservableCollection<T> where T : INotifyPropertyChanged
     {
@@ -127,8 +128,7 @@ namespace CommonUtils.Collections
 
         private void ItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            var item = (T)sender;
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, item, item, IndexOf(item)));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
     }
 
