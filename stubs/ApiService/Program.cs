@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.AspNetCore.Http;
 
 var url = args.FirstOrDefault() ?? "http://localhost:5006";
 var log = new ConcurrentQueue<MemoryLoggerRepoItem>();
