@@ -28,7 +28,7 @@ namespace MediaIntegration.Utils
                 if (value != null)
                 {
                     // Берем информационный атрибут
-                    if (value.GetType().GetMember(value.ToString()!)[0].GetCustomAttributes(
+                    if (value.GetType().GetMember(value.ToString()!).FirstOrDefault()?.GetCustomAttributes(
                         typeof(DescriptionAttribute), false).FirstOrDefault() is DescriptionAttribute result)
 
                         // Если информационный атрибут не null, возвращаем значение Description

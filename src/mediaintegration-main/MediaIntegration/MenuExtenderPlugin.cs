@@ -31,7 +31,8 @@ namespace MediaIntegration
 
 		private void MenuActionHandler(IAction action, object target, object arguments)
 		{
-			nint parent_window_handle = Process.GetCurrentProcess().MainWindowHandle;
+			using var current_process = Process.GetCurrentProcess();
+			nint parent_window_handle = current_process.MainWindowHandle;
 			MediaIntegrationDialogManager.ShowDialog(new MainSettingsEditorDialogViewModel(_mainPluginSettingsContainer), parent_window_handle);
 		}
 

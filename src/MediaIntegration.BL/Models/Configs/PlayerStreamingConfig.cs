@@ -8,6 +8,8 @@ namespace MediaIntegration.BL.Models.Configs
     [JsonObject(MemberSerialization.OptIn)]
     public class PlayerStreamingConfig : BaseNotifier
     {
+        public PlayerStreamingConfig() => _headers.CollectionChanged += HeadersOnCollectionChanged;
+
         private string _publicUrl;
         [JsonProperty(PropertyName = "publicUrl")]
         public string PublicUrl

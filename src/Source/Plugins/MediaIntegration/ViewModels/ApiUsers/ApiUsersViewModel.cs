@@ -102,7 +102,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
             // Чтобы лучше работал биндинг.
             Items.CollectionChanged += (s, a) =>
             {
-                OnPropertyChanged(nameof(ApiUserViewModel));
+                OnPropertyChanged(nameof(Items));
             };
 
             AddItemClickCommand = new RelayCommand(AddItemClick);

@@ -31,6 +31,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
             {
                 if (value == _historyDaysLimit) return;
                 _historyDaysLimit = value;
+                OnErrorsChanged(nameof(HistoryDaysLimit));
                 OnPropertyChanged(nameof(HistoryDaysLimit));
             }
         }
