@@ -251,7 +251,7 @@ public class ModelRepository
     {
         var data = ModelMapper.Map(covenantee);
 
-        var effected = await connection.QuerySingleAsync<int>(@"
+        var id = await connection.QuerySingleAsync<int>(@"
                 INSERT INTO mp_covenantees 
                     (users_id, name)
                 VALUES
@@ -261,7 +261,7 @@ public class ModelRepository
             data,
             transaction: transaction);
 
-        return effected;
+        return id;
     }
 
     private static async Task UpdateCovenanteeAsync(IDbConnection connection, IDbTransaction transaction, Models.Covenantee covenantee)
@@ -474,7 +474,7 @@ public class ModelRepository
         IDbTransaction transaction,
         List<int> to_delete_ids)
     {
-        await connection.ExecuteAsync($"DELETE FROM ApiUser_Schedules WHERE id IN @to_delete_ids;",
+        await connection.ExecuteAsync("DELETE FROM ApiUser_Schedules WHERE id IN @to_delete_ids;",
             new { to_delete_ids },
             transaction: transaction);
     }
@@ -624,7 +624,7 @@ public class ModelRepository
         IDbTransaction transaction,
         List<int> to_delete_ids)
     {
-        await connection.ExecuteAsync($"DELETE FROM ApiUsers_PlayBlocks WHERE id IN @to_delete_ids;",
+        await connection.ExecuteAsync("DELETE FROM ApiUsers_PlayBlocks WHERE id IN @to_delete_ids;",
             new { to_delete_ids },
             transaction: transaction);
     }

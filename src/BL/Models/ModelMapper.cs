@@ -133,9 +133,9 @@ namespace MediaIntegration.BL.Models
         play_block.SetModelState(ModelStateEnum.Unchanged, notify: false);
       }
 
-      foreach (var extternalPlayer in api_user_data.dmdb_Players.Where(x => x.isInternetStreamMode))
+      foreach (var external_player in api_user_data.dmdb_Players.Where(x => x.isInternetStreamMode))
       {
-        var player = extternalPlayer.Map();
+        var player = external_player.Map();
         api_user.Players.Add(player);
         player.SetModelState(ModelStateEnum.Unchanged, notify: false);
       }
@@ -325,12 +325,12 @@ namespace MediaIntegration.BL.Models
       {
         Id = api_user.Id,
         ApiUserSchedules = api_user.ApiUserSchedules
-                                   .Where(x => x.ModelState != default(ModelStateEnum))
+                                   .Where(x => x.ModelState != ModelStateEnum.None)
                                    .ToList(),
         ApiUserCategories = api_user.ApiUserCategories.ToList(),
         Players = api_user.StreamPlayers.MapBasePlayerWithModelState(api_user.BasePlayer).ToList(),
         ApiUserPlayBlocks = api_user.ApiUserPlayBlocks
-                                    .Where(x => x.ModelState != default(ModelStateEnum))
+                                    .Where(x => x.ModelState != ModelStateEnum.None)
                                     .ToList(),
 
         Covenantee = api_user.Covenantee,
