@@ -13,11 +13,9 @@ namespace MediaIntegration.BL
         public static Dictionary<MediaPlanStatus, MediaPlanPermission> BuildChangeMediaPlanStatusMap(
             PermissionGridViewModel grid)
         {
-            var dictionary = grid.PermissionColumns.OrderBy(x => x.Status).ToDictionary(
+            return grid.PermissionColumns.OrderBy(x => x.Status).ToDictionary(
                 x => x.Status,
                 x => x.Permissions.Aggregate());
-
-            return dictionary;
         }
 
         public static MediaPlanPermission BuildMediaPlanPermissions(PermissionRowViewModel row)
@@ -32,9 +30,9 @@ namespace MediaIntegration.BL
 
             foreach (var column_status in SameMediaPlannerOrderStatuses)
             {
-                var checked_ = IsChecked(permissions_dictionary[column_status]);
+                var is_checked = IsChecked(permissions_dictionary[column_status]);
 
-                var column = PermissionColumnViewModel(column_status, checked_);
+                var column = PermissionColumnViewModel(column_status, is_checked);
 
                 grid.PermissionColumns.Add(column);
             }
@@ -46,11 +44,9 @@ namespace MediaIntegration.BL
             PermissionsAction action,
             MediaPlanPermission permission)
         {
-            var enabled = IsChecked(permission);
+            var is_checked = IsChecked(permission);
 
-            var row = PermissionRowViewModel(action, enabled);
-
-            return row;
+            return PermissionRowViewModel(action, is_checked);
         }
 
         public static IEnumerable<MediaPlanStatus> SameMediaPlannerOrderStatuses =>
