@@ -43,7 +43,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
             }
         }
 
-        private void ApiConfigPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
+        private void ApiConfigPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             OnPropertyChanged(nameof(ApiConfig));
         }
@@ -69,7 +69,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
             }
         }
 
-        private void BasePlayerConfigOnPropertyChanged(object sender, global::System.ComponentModel.PropertyChangedEventArgs e)
+        private void BasePlayerConfigOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             OnPropertyChanged(nameof(BasePlayerConfig));
         }

@@ -70,7 +70,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
         }
 
         private void PermissionsPropertyChanged(object sender,
-            global::System.ComponentModel.PropertyChangedEventArgs e)
+            System.ComponentModel.PropertyChangedEventArgs e)
         {
             OnPropertyChanged(nameof(Permissions));
         }
