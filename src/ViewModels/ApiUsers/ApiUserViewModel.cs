@@ -4,6 +4,7 @@ using Solrovan;
 using FluentValidation;
 using MediaIntegration.BL;
 using MediaIntegration.BL.Models;
+using MediaIntegration.BL.Models.Configs;
 using MediaIntegration.Properties;
 using MediaIntegration.Utils;
 using MediaIntegration.ViewModels.Dialogs;
@@ -76,7 +77,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
                 OnErrorsChanged(nameof(Name));
                 if (CovenanteeNotNull)
                 {
-                    Covenantee.Name = "ExtApiUser__" + value;
+                    Covenantee.Name = $"{Covenantee.COVENANTEE_NAME_PREFIX}_{value}";
                 }
                 SetModelState(ModelStateEnum.Modified, false);
                 OnPropertyChanged(nameof(Name));
@@ -313,7 +314,7 @@ namespace MediaIntegration.ViewModels.ApiUsers
         {
             if (Config?.ApiConfig != null)
             {
-                Config.ApiConfig.HistoryDaysLimit = IsMediaBox ? 180 : 0;
+                Config.ApiConfig.HistoryDaysLimit = IsMediaBox ? IntegrationApiConfig.DEFAULT_DAYS_LIMIT : 0;
             }
         }
 

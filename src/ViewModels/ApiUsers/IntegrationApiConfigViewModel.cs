@@ -1,4 +1,5 @@
 using FluentValidation;
+using MediaIntegration.BL.Models.Configs;
 using MediaIntegration.Properties;
 using MediaIntegration.Utils;
 using MediaIntegration.ViewModels.Permissions;
@@ -85,9 +86,9 @@ namespace MediaIntegration.ViewModels.ApiUsers
     {
         public IntegrationApiConfigValidator()
         {
-            RuleFor(x => x.DaysLimit).InclusiveBetween(0, 365).WithName(Resources.MediaPlanningDaysLimit);
+            RuleFor(x => x.DaysLimit).InclusiveBetween(0, IntegrationApiConfig.MAX_DAYS_LIMIT).WithName(Resources.MediaPlanningDaysLimit);
             RuleFor(x => x.HistoryDaysLimit).InclusiveBetween(0, 180).WithName(Resources.MediaHistoryDaysLimit);
-            RuleFor(x => x.ReserveIntervalLimit).InclusiveBetween(1, 72)
+            RuleFor(x => x.ReserveIntervalLimit).InclusiveBetween(1, IntegrationApiConfig.MAX_RESERVE_INTERVAL_LIMIT)
                 .WithName(Resources.MediaPlanReserveIntervalLimit);
         }
     }

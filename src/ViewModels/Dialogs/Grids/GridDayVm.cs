@@ -49,29 +49,29 @@ namespace MediaIntegration.ViewModels.Dialogs.Grids
         {
             var day_str = GetWeekDayString();
 
-            return string.IsNullOrEmpty(day_str) || Week == 0 || Week == null
+            return string.IsNullOrEmpty(day_str) || Week == (int)PeriodicWeeks.WeekAny || Week == null
                 ? day_str
                 : day_str + " (" + GetWeekString(Week.Value) + ")";
         }
 
         private string GetWeekDayString()
         {
-            if (WeekDay == 0)
+            if (WeekDay == (int)WeekDayEnum.WdAnyDay)
             {
                 return Resources.day_any;
             }
 
-            if (WeekDay >= 1 && WeekDay <= 7)
+            if (WeekDay >= (int)WeekDayEnum.WdMon && WeekDay <= (int)WeekDayEnum.WdSun)
             {
                 return GetWeekDayName(WeekDay.Value);
             }
 
-            if (WeekDay == 8)
+            if (WeekDay == (int)WeekDayEnum.WdWork)
             {
                 return GetWeekDayName(1) + "-" + GetWeekDayName(5);
             }
 
-            if (WeekDay == 9)
+            if (WeekDay == (int)WeekDayEnum.WdWeekend)
             {
                 return GetWeekDayName(6) + "-" + GetWeekDayName(7);
             }
@@ -83,21 +83,21 @@ namespace MediaIntegration.ViewModels.Dialogs.Grids
         {
             switch (week)
             {
-                case 1:
+                case (int)PeriodicWeeks.Week1:
                     return Resources.week_1st;
-                case 2:
+                case (int)PeriodicWeeks.Week2:
                     return Resources.week_2nd;
-                case 3:
+                case (int)PeriodicWeeks.Week3:
                     return Resources.week_3rd;
-                case 4:
+                case (int)PeriodicWeeks.Week4:
                     return Resources.week_4th;
-                case 5:
+                case (int)PeriodicWeeks.Week5:
                     return Resources.week_5th;
-                case 7:
+                case (int)PeriodicWeeks.WeekEven:
                     return Resources.week_Even;
-                case 6:
+                case (int)PeriodicWeeks.WeekOdd:
                     return Resources.week_Odd;
-                case 0:
+                case (int)PeriodicWeeks.WeekAny:
                     return Resources.week_Any;
                 default:
                     return string.Empty;
