@@ -17,23 +17,23 @@ namespace MediaIntegration.Converters
         {
             if (parameter is null || value is null) return DependencyProperty.UnsetValue;
 
-            var test = (MediaPlanPermission)parameter;
+            var flag = (MediaPlanPermission)parameter;
             _target = (MediaPlanPermission)value;
-            return (test & _target) != 0;
+            return (flag & _target) != 0;
         }
 
         public object ConvertBack(object value, Type target_type, object parameter, CultureInfo culture)
         {
             if (parameter is null || value is null) return DependencyProperty.UnsetValue;
 
-            var test = (MediaPlanPermission)parameter;
+            var flag = (MediaPlanPermission)parameter;
             if ((bool)value)
             {
-                _target |= test;
+                _target |= flag;
             }
             else
             {
-                _target &= ~test; // Bitwise removal of flags - confusing... but it works.
+                _target &= ~flag; // Bitwise removal of flags - confusing... but it works.
             }
 
             return _target;

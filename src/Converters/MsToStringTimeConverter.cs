@@ -7,11 +7,8 @@ namespace MediaIntegration.Converters
     {
         public object Convert(object? value, Type target_type, object? parameter, System.Globalization.CultureInfo culture)
         {
-            int ms;
-
-            if (value is int i)
-                ms = i;
-            else return "";
+            if (value is not int ms)
+                return "";
 
             var ts = TimeSpan.FromMilliseconds(ms);
             var text = $"{(int)ts.TotalMinutes}'";
