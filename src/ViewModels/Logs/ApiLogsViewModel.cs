@@ -92,8 +92,7 @@ namespace MediaIntegration.ViewModels.Logs
             }
             catch (Exception ex)
             {
-                var expandedException = ExceptionExpander.Expand(ex) ?? "";
-                Logger.DoDbgLog(expandedException);
+                Logger.DoDbgLog(ExceptionExpander.Expand(ex) ?? "");
             }
         }
 
@@ -129,8 +128,7 @@ namespace MediaIntegration.ViewModels.Logs
             }
             catch (Exception ex)
             {
-                var expandedException = ExceptionExpander.Expand(ex) ?? "";
-                Logger.DoDbgLog(expandedException);
+                Logger.DoDbgLog(ExceptionExpander.Expand(ex) ?? "");
             }
         }
 
