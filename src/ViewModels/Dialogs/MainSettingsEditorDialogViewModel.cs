@@ -23,9 +23,9 @@ namespace MediaIntegration.ViewModels.Dialogs
 
         public MainSettingsEditorDialogViewModel(IValueContainer main_plugin_settings_container)
         {
-            var mr = new ModelRepository(Solrovan.SolrovanEnvironment.MdbEngineImpl.GetDbConnectionString(Solrovan.Sys.DB_STR_TYPE.SYS));
+            var model_repository = new ModelRepository(Solrovan.SolrovanEnvironment.MdbEngineImpl.GetDbConnectionString(Solrovan.Sys.DB_STR_TYPE.SYS));
 
-            ApiUsersViewModel = new ApiUsersViewModel(mr);
+            ApiUsersViewModel = new ApiUsersViewModel(model_repository);
             ApiLogsViewModel = new ApiLogsViewModel(main_plugin_settings_container);
         }
 
